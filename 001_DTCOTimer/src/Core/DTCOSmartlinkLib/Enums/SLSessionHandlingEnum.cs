@@ -1,0 +1,14 @@
+namespace DTCOTimer.Core.DTCOSmartlinkLib.Enums
+{
+    /// <summary>
+    /// Members take 0 to 2 in declared order.
+    /// </summary>
+    public enum SLSessionHandlingEnum
+    {
+        GetToken,
+
+        CloseSession,
+
+        ForceCloseSession
+    }
+}

@@ -1,0 +1,12 @@
+namespace DTCOTimer.Core.Enums
+{
+    /// <summary>
+    /// Members take 0 to 2 in declared order.
+    /// </summary>
+    public enum OMRServiceStatusEnum
+    {
+        Started, 
+        InProcess, 
+        Stopped
+    }
+}

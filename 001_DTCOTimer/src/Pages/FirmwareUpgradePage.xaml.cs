@@ -1,0 +1,21 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using DTCOTimer.Core;
+using DTCOTimer.Core.CustomControls;
+using DTCOTimer.Core.Enums;
+using DTCOTimer.Core.ViewModels;
+using DTCOTimer.Localization;
+using DTCOTimer.Core.Extensions;
+
+namespace DTCOTimer.Pages
+{
+    public partial class FirmwareUpgradePage : BasePage
+    {
+        public FirmwareUpgradePage()
+        {
+            // BasePage's constructor runs first, so the gradient background is set before the XAML
+            // loads.
+            InitializeComponent();
+        }
+    }
+}
