@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DTCOTimer.Core;
-using DTCOTimer.Core.CustomControls;
 using DTCOTimer.Core.Enums;
 using DTCOTimer.Core.ViewModels;
 using DTCOTimer.Localization;

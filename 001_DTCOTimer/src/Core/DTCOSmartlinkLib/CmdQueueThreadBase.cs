@@ -116,9 +116,9 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             }
 
             // BluetoothErrors
-            if (BluetoothErrorEnum.BLUETOOTH_DO_NOT_INITIALIZE != operationResult.BluetoothErrorCode)
+            if (BluetoothErrorEnum.NO_ERROR != operationResult.BluetoothErrorCode)
             {
-                // Any Bluetooth code other than BLUETOOTH_DO_NOT_INITIALIZE is handled here and
+                // Any Bluetooth code other than NO_ERROR is handled here and
                 // stops the later checks.
                 HandleBluetoothErrors(operationResult);
             }
@@ -143,14 +143,12 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
         {
             switch (operationResult.BluetoothErrorCode)
             {
-                case BluetoothErrorEnum.BLUETOOTH_DO_NOT_SUPPORT:
-                case BluetoothErrorEnum.BLUETOOTH_NOT_INIT:
-                case BluetoothErrorEnum.BLUETOOTH_CANCELED:
-                case BluetoothErrorEnum.BLUETOOTH_DEVICE_NULL_EXCEPTION:
-                case BluetoothErrorEnum.BLUETOOTH_SOCKET_IO_EXCEPTION:
-                case BluetoothErrorEnum.BLUETOOTH_SOCKET_TIMEOUT_EXCEPTION:
-                case BluetoothErrorEnum.BLUETOOTH_SOCKET_WRITE_EXCEPTION:
-                case BluetoothErrorEnum.BLUETOOTH_CONNECTING_EXCEPTION:
+                case BluetoothErrorEnum.BLUETOOTH_NOT_ENABLE:
+                case BluetoothErrorEnum.BLUETOOTH_NOT_CONNECTED:
+                case BluetoothErrorEnum.BLUETOOTH_CONNECTION_LOST:
+                case BluetoothErrorEnum.BLUETOOTH_CONNECTION_FAILED:
+                case BluetoothErrorEnum.BLUETOOTH_DEVICE_NOT_FOUND:
+                case BluetoothErrorEnum.GENERAL_ERROR:
                     _currCmd.OnSmartLinkOperationResult(operationResult);
                     break;
             }

@@ -138,7 +138,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             BluetoothService.Instance.Disconnect(this);
         }
 
-        public void ReadDriverCard(ISLOperationCallback callback)
+        public void ReadDriverCard(ISLOperationCallback callback = null)
         {
             try
             {
@@ -155,7 +155,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             }
         }
 
-        public void ReadDriverActivity(ISLOperationCallback callback)
+        public void ReadDriverActivity(ISLOperationCallback callback = null)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             }
         }
 
-        public void ReadDriverName(ISLOperationCallback callback)
+        public void ReadDriverName(ISLOperationCallback callback = null)
         {
             // Without a driver card, no name read is sent and no callback is called.
             if (!IsCardInserted) { return; }

@@ -1,6 +1,4 @@
 using System;
-using DTCOTimer.Core.DTCOSmartlinkLib.Objects;
-using DTCOTimer.Core.DTCOSmartlinkLib.Types;
 
 namespace DTCOTimer.Core.Interfaces
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using DTCOTimer.Core.DTCOSmartlinkLib;
 using DTCOTimer.Core.DTCOSmartlinkLib.Commands;
-using DTCOTimer.Core.DTCOSmartlinkLib.Objects;
 
 namespace DTCOTimer.Core.Interfaces
 {

@@ -128,7 +128,7 @@ namespace DTCOTimer.Core.ViewModels
             // The subscription lives only while the page is visible, so a connection state sent
             // while another page is shown is not handled here.
             MessagingCenter.Subscribe<SLOperationResult, SLConnectionStateEnum>(this,
-                                                                                StatusCode.SL_SmartLinkConnectionState,
+                                                                                Variables.SL_CONNECTION_STATE,
                                                                                 SLConnectionStateChanged);
             return base.OnPageAppearing();
         }
@@ -137,7 +137,7 @@ namespace DTCOTimer.Core.ViewModels
         {
             Logger.Instance.Info("<DeviceConnectionViewModel> ^^^ OnPageDisappearing");
             MessagingCenter.Unsubscribe<SLOperationResult, SLConnectionStateEnum>(this,
-                                                                                StatusCode.SL_SmartLinkConnectionState);
+                                                                                Variables.SL_CONNECTION_STATE);
             return base.OnPageDisappearing();
         }
 

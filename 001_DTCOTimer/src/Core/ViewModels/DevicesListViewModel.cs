@@ -83,8 +83,8 @@ namespace DTCOTimer.Core.ViewModels
         {
             // Subscribed only while visible and before the first scan, so results sent during the
             // scan are not missed.
-            MessagingCenter.Subscribe<SLOperationResult, object>(this, StatusCode.SL_SmartLinkFound, SmartLinksFound);
-            MessagingCenter.Subscribe<SLOperationResult, SLConnectionStateEnum>(this, StatusCode.SL_SmartLinkConnectionState, ConnectionStateChanged);
+            MessagingCenter.Subscribe<SLOperationResult, object>(this, Variables.SL_SMARTLINK_FOUND, SmartLinksFound);
+            MessagingCenter.Subscribe<SLOperationResult, SLConnectionStateEnum>(this, Variables.SL_CONNECTION_STATE, ConnectionStateChanged);
             
             if(await BluetoothService.Instance.IsBluetoothEnabled())
             {
@@ -98,8 +98,8 @@ namespace DTCOTimer.Core.ViewModels
 
         public override Task OnPageDisappearing()
         {
-            MessagingCenter.Unsubscribe<SLOperationResult, object>(this, StatusCode.SL_SmartLinkFound);
-            MessagingCenter.Unsubscribe<SLOperationResult, SLConnectionStateEnum>(this, StatusCode.SL_SmartLinkConnectionState);
+            MessagingCenter.Unsubscribe<SLOperationResult, object>(this, Variables.SL_SMARTLINK_FOUND);
+            MessagingCenter.Unsubscribe<SLOperationResult, SLConnectionStateEnum>(this, Variables.SL_CONNECTION_STATE);
             return base.OnPageDisappearing();
         }
 

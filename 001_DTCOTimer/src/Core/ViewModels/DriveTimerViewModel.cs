@@ -113,6 +113,8 @@ namespace DTCOTimer.Core.ViewModels
         
         public string BtnStart { get; } = AppLocalization.Start.ToUpper();
 
+        public string BtnStop { get; } = AppLocalization.Stop.ToUpper();
+
         public string BtnCheckCard { get; } = AppLocalization.Refresh;
         public string BtnReconnect { get; } = AppLocalization.Reconnect;
 
@@ -127,10 +129,10 @@ namespace DTCOTimer.Core.ViewModels
             // The subscriptions are made here rather than on page appearing, so they last until
             // Dispose and also hold while the page is hidden.
             SetPageState(PageStateEnum.Clean);
-            MessagingCenter.Subscribe<SLOperationResult, bool>(this, StatusCode.SL_DriverCardInserted, CardStateChanged);
-            MessagingCenter.Subscribe<SLOperationResult, string>(this, StatusCode.SL_DTCO_DateTime, DTCOTimeChanged);
-            MessagingCenter.Subscribe<SLOperationResult, OMRState>(this, StatusCode.OMR_StateChanged, OMRStateChanged);
-            MessagingCenter.Subscribe<SLOperationResult, SLConnectionStateEnum>(this, StatusCode.SL_SmartLinkConnectionState, SLConnectionStateChanged);
+            MessagingCenter.Subscribe<SLOperationResult, bool>(this, Variables.SL_CARD_INSERTED, CardStateChanged);
+            MessagingCenter.Subscribe<SLOperationResult, string>(this, Variables.SL_DTCO_DATETIME, DTCOTimeChanged);
+            MessagingCenter.Subscribe<SLOperationResult, OMRState>(this, Variables.OMR_STATE_CHANGED, OMRStateChanged);
+            MessagingCenter.Subscribe<SLOperationResult, SLConnectionStateEnum>(this, Variables.SL_CONNECTION_STATE, SLConnectionStateChanged);
             
             _confRepository = new AppConfigRepository(App.DbConnection);
             OMRService.Init();
@@ -181,10 +183,10 @@ namespace DTCOTimer.Core.ViewModels
                 // The timer is stopped before unsubscribing so that no state change arrives for a
                 // disposed view model.
                 OMRService.Instance.Stop();
-                MessagingCenter.Unsubscribe<SLOperationResult, bool>(this, StatusCode.SL_DriverCardInserted);
-                MessagingCenter.Unsubscribe<SLOperationResult, string>(this, StatusCode.SL_DTCO_DateTime);
-                MessagingCenter.Unsubscribe<SLOperationResult, OMRState>(this, StatusCode.OMR_StateChanged);
-                MessagingCenter.Unsubscribe<SLOperationResult, SLConnectionStateEnum>(this, StatusCode.SL_SmartLinkConnectionState);
+                MessagingCenter.Unsubscribe<SLOperationResult, bool>(this, Variables.SL_CARD_INSERTED);
+                MessagingCenter.Unsubscribe<SLOperationResult, string>(this, Variables.SL_DTCO_DATETIME);
+                MessagingCenter.Unsubscribe<SLOperationResult, OMRState>(this, Variables.OMR_STATE_CHANGED);
+                MessagingCenter.Unsubscribe<SLOperationResult, SLConnectionStateEnum>(this, Variables.SL_CONNECTION_STATE);
             }
             base.Dispose(disposing);
         }
@@ -258,7 +260,7 @@ namespace DTCOTimer.Core.ViewModels
             HideLoading();
             if (operationResult.IsOk && !operationResult.IsNegativeResponse)
             {
-                if (OMRService.Instance.Status == OMRServiceStatusEnum.Idle)
+                if (OMRService.Instance.Status == OMRServiceStatusEnum.Started)
                 {
                     SetPageState(PageStateEnum.Normal);
                 }
@@ -281,7 +283,7 @@ namespace DTCOTimer.Core.ViewModels
                         // A countdown phase that begins work requires the Rest activity; otherwise
                         // the timer is cancelled and the page reset.
                         case OMRTimerStateEnum.StopBefore:
-                        case OMRTimerStateEnum.ChangeToWork:
+                        case OMRTimerStateEnum.PrepareToDrive:
                             // start work time - driver activity should be a Rest
                             if (SmartLink.Instance.DriverActivity != SLDriverActivityEnum.Rest)
                             {

@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using DTCOTimer.Core.DTCOSmartlinkLib;
 using DTCOTimer.Core.DTCOSmartlinkLib.Commands;
 using DTCOTimer.Core.Utils;
-using DTCOTimer.Core.ModelView;
 
 namespace DTCOTimer.Droid.Core.BluetoothLib
 {
@@ -79,7 +78,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
             _stateCallback = callback;
             if (await IsBluetoothEnabled() == false)
             {
-                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BT_NOT_ENABLED));
+                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_NOT_ENABLE));
                 return null;
             }
 
@@ -99,14 +98,14 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
             _stateCallback = callback;
             if (await IsBluetoothEnabled() == false)
             {
-                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BT_NOT_ENABLED));
+                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_NOT_ENABLE));
                 return;
             }
 
             // SetBluetoothDevice must be called first, and Disconnect clears the device again.
             if (_theDevice == null)
             {
-                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.FATAL_ERROR));
+                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_DEVICE_NOT_FOUND));
                 return;
             }
 
@@ -118,7 +117,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
                     break;
 
                 if (i == 2)
-                    _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.FATAL_ERROR));
+                    _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_CONNECTION_FAILED));
 
                 await Task.Delay(300);
             }
@@ -167,20 +166,20 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
             _operationResultCallback = callback;
             if (await IsBluetoothEnabled() == false)
             {
-                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BT_NOT_ENABLED));
+                _stateCallback?.OnSmartLinkConnecting(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_NOT_ENABLE));
                 return;
             }
 
             if (!IsConnected)
             {
-                _stateCallback?.OnSmartLinkDisconnected(new SLOperationResult().SetError(BluetoothErrorEnum.NOT_CONNECTED));
+                _stateCallback?.OnSmartLinkDisconnected(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_NOT_CONNECTED));
                 return;
             }
 
-            // A second call while one is running gets BUSY_TRY_LATER rather than waiting its turn.
+            // A second call while one is running gets SMARTLINK_BUSY rather than waiting its turn.
             if (IsBusy)
             {
-                _operationResultCallback?.OnSmartLinkOperationResult(new SLOperationResult().SetError(DTCOTimer.Core.DTCOSmartlinkLib.Enums.SLErrorCodeEnum.BUSY_TRY_LATER));
+                _operationResultCallback?.OnSmartLinkOperationResult(new SLOperationResult().SetError(DTCOTimer.Core.DTCOSmartlinkLib.Enums.SLErrorCodeEnum.SMARTLINK_BUSY));
                 return;
             }
 
@@ -198,8 +197,8 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
                 }
                 else
                 {
-                    // A failed write is reported as SWITCH_OFF and no read is tried.
-                    result = new SLOperationResult().SetError(BluetoothErrorEnum.SWITCH_OFF);
+                    // A failed write is reported as a lost connection and no read is tried.
+                    result = new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_CONNECTION_LOST);
                 }
 
                 IsBusy = false;
@@ -211,7 +210,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
                 Logger.Instance.Error($"BTM ERROR: {ex}");
 
                 IsBusy = false;
-                _operationResultCallback?.OnSmartLinkOperationResult(new SLOperationResult().SetError(BluetoothErrorEnum.SWITCH_OFF));
+                _operationResultCallback?.OnSmartLinkOperationResult(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_CONNECTION_LOST));
             }
         }
 
@@ -284,7 +283,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
                         break;
                     }
                 // Only an ACL disconnect acts; the socket is dropped and the state callback hears
-                // NOT_CONNECTED.
+                // BLUETOOTH_NOT_CONNECTED.
                 case BluetoothDevice.ActionAclDisconnected:
                     {
                         if (_btSocket != null)
@@ -297,7 +296,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
                             _btSocket = null;
                         }
 
-                        _stateCallback?.OnSmartLinkDisconnected(new SLOperationResult().SetError(BluetoothErrorEnum.NOT_CONNECTED));
+                        _stateCallback?.OnSmartLinkDisconnected(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_NOT_CONNECTED));
                         break;
                     }
             }
@@ -377,7 +376,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
             catch (Exception ex)
             {
                 Logger.Instance.Error($"ERROR Occured when reading from input stream. Description: {ex}");
-                return new SLOperationResult().SetError(BluetoothErrorEnum.SWITCH_OFF);
+                return new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_CONNECTION_LOST);
             }
         }
     }

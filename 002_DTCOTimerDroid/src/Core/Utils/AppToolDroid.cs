@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Net;
 using Android.OS;
 using Android.Runtime;
-using AndroidHUD;
 using Java.Util;
 using SQLite;
 using DTCOTimer.Core.Interfaces;
@@ -117,16 +116,16 @@ namespace DTCOTimer.Droid.Core.Utils
             {
                 if (activeConnection.Type == ConnectivityType.Wifi)
                 {
-                    return NetworkStatusEnum.WiFi;
+                    return NetworkStatusEnum.AvailableViaWiFiNetwork;
                 }
 
                 if (activeConnection.IsRoaming)
                 {
-                    return NetworkStatusEnum.MobileRoaming;
+                    return NetworkStatusEnum.AvailableViaCarrierDataNetwork;
                 }
-                return NetworkStatusEnum.Mobile;
+                return NetworkStatusEnum.AvailableViaCarrierDataNetwork;
             }
-            return NetworkStatusEnum.Mobile;
+            return NetworkStatusEnum.NotAvailable;
         }
 
         public void PlayBackgroundMusic(string filename)

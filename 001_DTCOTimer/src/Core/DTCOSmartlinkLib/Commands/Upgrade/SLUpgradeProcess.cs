@@ -125,7 +125,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
 
             try
             {
-                IFWRestService client = RestService.For<IFWRestService>("https://www.firmware-service.example");
+                IFWRestService client = RestService.For<IFWRestService>(Environment.GetEnvironmentVariable("FW_UPGRADE_HOST") ?? "https://www.firmware-service.example");
 
                 string json = @"{""MAC_Code"":""[serialNumber]"",""Key"":""[firmwareVersion]"",""Flag"":""1""}".Replace("[serialNumber]", serialNumber).Replace("[firmwareVersion]", firmwareVersion);
 

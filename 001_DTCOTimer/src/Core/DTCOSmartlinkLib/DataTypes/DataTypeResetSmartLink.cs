@@ -1,0 +1,6 @@
+namespace DTCOTimer.Core.DTCOSmartlinkLib.DataTypes
+{
+    public class DataTypeResetSmartLink : DataTypeBase
+    {
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using DTCOTimer.Core.Interfaces;
+using DTCOTimer.Droid.Core.Utils;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DTCOTimer.Tests
+{
+    /// <summary>
+    /// Starts the Android stand-in's Forms platform in this process once, with the app's logger,
+    /// for tests that call the shared code directly. They share one collection, so they never run
+    /// side by side.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class Platform
+    {
+        public const string Name = "Platform";
+        private static readonly object _lock = new object();
+
+        public static void Init()
+        {
+            lock (_lock)
+            {
+                if (Forms.IsInitialized)
+                {
+                    return;
+                }
+
+                Environment.SetEnvironmentVariable("ANDROID_LOG", Path.Combine(Path.GetTempPath(), $"dtcotimer-tests-{Environment.ProcessId}.log"));
+                Forms.Init(Android.App.Application.Context, null);
+                DependencyService.Register<ILogger, LoggerDroid>();
+            }
+        }
+    }
+}
