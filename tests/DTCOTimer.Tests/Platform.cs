@@ -32,5 +32,24 @@ namespace DTCOTimer.Tests
                 DependencyService.Register<ILogger, LoggerDroid>();
             }
         }
+
+        /// <summary>
+        /// Also makes the app itself, with its resources and database in a new home folder.
+        /// </summary>
+        public static void InitApp()
+        {
+            Init();
+            lock (_lock)
+            {
+                if (Application.Current != null)
+                {
+                    return;
+                }
+
+                Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("dtcotimer-").FullName);
+                DependencyService.Register<IAppTool, AppToolDroid>();
+                new App();
+            }
+        }
     }
 }

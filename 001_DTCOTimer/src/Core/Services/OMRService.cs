@@ -51,7 +51,7 @@ namespace DTCOTimer.Core.Services
                 Status = OMRServiceStatusEnum.Started;
             }
 
-            Send(GetState(0));
+            Send(GetState(0, _yellowSeconds));
             Task.Run(() => Run(token));
         }
 
@@ -71,7 +71,7 @@ namespace DTCOTimer.Core.Services
                 Status = OMRServiceStatusEnum.Stopped;
             }
 
-            Send(GetState(TOTAL_SECONDS - 1));
+            Send(GetState(TOTAL_SECONDS - 1, _yellowSeconds));
         }
 
         private async Task Run(CancellationToken token)
@@ -86,7 +86,7 @@ namespace DTCOTimer.Core.Services
                         Status = OMRServiceStatusEnum.InProcess;
                     }
 
-                    var state = GetState(second);
+                    var state = GetState(second, _yellowSeconds);
                     PlaySoundOnChange(state.State);
                     Send(state);
 
@@ -99,7 +99,7 @@ namespace DTCOTimer.Core.Services
                     Status = OMRServiceStatusEnum.Stopped;
                 }
 
-                Send(GetState(TOTAL_SECONDS - 1));
+                Send(GetState(TOTAL_SECONDS - 1, _yellowSeconds));
             }
             catch (OperationCanceledException)
             {
@@ -114,7 +114,7 @@ namespace DTCOTimer.Core.Services
         /// The state of the given second from the start: its phase, the seconds left of the phase
         /// and the phase length.
         /// </summary>
-        private OMRState GetState(int second)
+        internal static OMRState GetState(int second, int yellowSeconds)
         {
             OMRTimerStateEnum state;
             int phaseSeconds;
@@ -124,13 +124,13 @@ namespace DTCOTimer.Core.Services
             {
                 phaseSeconds = Variables.OMR_STOP1_SECONDS;
                 secondsLeft = phaseSeconds - second;
-                state = secondsLeft <= _yellowSeconds ? OMRTimerStateEnum.PrepareToDrive : OMRTimerStateEnum.StopBefore;
+                state = secondsLeft <= yellowSeconds ? OMRTimerStateEnum.PrepareToDrive : OMRTimerStateEnum.StopBefore;
             }
             else if (second < Variables.OMR_STOP1_SECONDS + Variables.OMR_DRIVE_SECONDS)
             {
                 phaseSeconds = Variables.OMR_DRIVE_SECONDS;
                 secondsLeft = Variables.OMR_STOP1_SECONDS + phaseSeconds - second;
-                state = secondsLeft <= _yellowSeconds ? OMRTimerStateEnum.PrepareToStop : OMRTimerStateEnum.Drive;
+                state = secondsLeft <= yellowSeconds ? OMRTimerStateEnum.PrepareToStop : OMRTimerStateEnum.Drive;
             }
             else
             {
