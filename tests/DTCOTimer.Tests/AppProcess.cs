@@ -18,9 +18,9 @@ namespace DTCOTimer.Tests
         public string Home { get; }
         public string LastScreen { get; private set; }
 
-        public string Log => File.Exists(Path.Combine(Home, "Documents", "logcat.txt"))
-            ? File.ReadAllText(Path.Combine(Home, "Documents", "logcat.txt"))
-            : "";
+        public string Log => File.Exists(LogPath) ? File.ReadAllText(LogPath) : "";
+
+        private string LogPath => Path.Combine(Home, "Documents", "logcat.txt");
 
         private AppProcess(string home, IDictionary<string, string> environment)
         {
@@ -34,6 +34,7 @@ namespace DTCOTimer.Tests
                 StandardOutputEncoding = Encoding.UTF8
             };
             info.Environment["HOME"] = home;
+            info.Environment["ANDROID_LOG"] = LogPath;
             foreach (var pair in environment ?? new Dictionary<string, string>())
             {
                 info.Environment[pair.Key] = pair.Value;
