@@ -54,15 +54,15 @@ namespace DTCOTimer.Tests
         }
 
         /// <summary>
-        /// Starts the app in a new home, accepts the licence and connects to the SmartLink with the
+        /// Starts the app in a new home, accepts the licence and connects to SmartLink 1001 with its
         /// PIN, ending on the timer page.
         /// </summary>
-        public static AppProcess Connected(string device = "SmartLink 1001", string pin = "123456", IDictionary<string, string> environment = null)
+        public static AppProcess Connected(IDictionary<string, string> environment = null)
         {
             var app = Start(null, environment);
             app.Run("tap 1");
-            app.Run($"pick {app.Number("list")} {(device == "SmartLink 1001" ? 0 : 1)}");
-            app.Run($"type {app.Number("entry")} {pin}");
+            app.Run($"pick {app.Number("list")} 0");
+            app.Run($"type {app.Number("entry")} 123456");
             app.WaitFor("button: START");
             return app;
         }

@@ -41,7 +41,7 @@ namespace DTCOTimer.Tests
             {
                 server.StandardOutput.ReadLine();
                 var environment = new Dictionary<string, string> { ["FW_UPGRADE_HOST"] = $"http://127.0.0.1:{port}" };
-                using (var app = AppProcess.Connected(environment: environment))
+                using (var app = AppProcess.Connected(environment))
                 {
                     app.Tap("toolbar: Gear");
                     app.Tap("Version");
@@ -68,7 +68,7 @@ namespace DTCOTimer.Tests
         public void WithoutTheServiceStartAndResetEndQuietly()
         {
             var environment = new Dictionary<string, string> { ["FW_UPGRADE_HOST"] = $"http://127.0.0.1:{FreePort()}" };
-            using (var app = AppProcess.Connected(environment: environment))
+            using (var app = AppProcess.Connected(environment))
             {
                 app.Tap("toolbar: Gear");
                 app.Tap("Version");

@@ -12,6 +12,7 @@ namespace DTCOTimer.Core.Services
     /// </summary>
     public class DialogService
     {
+        // MessagingCenter holds its subscribers weakly; this keeps the service alive.
         private static DialogService _instance;
         private readonly Application _application;
 
@@ -22,14 +23,6 @@ namespace DTCOTimer.Core.Services
 
         public static void Init(Application application)
         {
-            if (_instance != null)
-            {
-                MessagingCenter.Unsubscribe<MessageBus, DialogAlertInfo>(_instance, Variables.DialogAlertMessage);
-                MessagingCenter.Unsubscribe<MessageBus, DialogQuestionInfo>(_instance, Variables.DialogQuestionMessage);
-                MessagingCenter.Unsubscribe<MessageBus, string>(_instance, Variables.DialogShowLoadingMessage);
-                MessagingCenter.Unsubscribe<MessageBus>(_instance, Variables.DialogHideLoadingMessage);
-            }
-
             var service = new DialogService(application);
             MessagingCenter.Subscribe<MessageBus, DialogAlertInfo>(service, Variables.DialogAlertMessage,
                 (sender, info) => Device.BeginInvokeOnMainThread(() => service.ShowAlert(info)));

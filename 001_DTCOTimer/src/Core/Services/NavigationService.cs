@@ -37,12 +37,6 @@ namespace DTCOTimer.Core.Services
 
         public static void Init(Application application)
         {
-            if (Instance != null)
-            {
-                MessagingCenter.Unsubscribe<MessageBus, NavigationInfo>(Instance, Variables.NavigationPushMessage);
-                MessagingCenter.Unsubscribe<MessageBus>(Instance, Variables.NavigationPopMessage);
-            }
-
             var service = new NavigationService(application);
             MessagingCenter.Subscribe<MessageBus, NavigationInfo>(service, Variables.NavigationPushMessage,
                 (sender, info) => Device.BeginInvokeOnMainThread(() => service.Navigate(info)));

@@ -201,13 +201,17 @@ namespace DTCOTimer.Core.ViewModels
             {
                 try
                 {
-                    var smartLinkEntity = _slRepository.Find(SmartLink.Instance.Name);
-                    if (smartLinkEntity == null)
+                    var info = _slRepository.GetSmartLinkInfo(SmartLink.Instance.Name);
+                    if (info == null)
                     {
-                        return;
+                        var smartLinkEntity = _slRepository.Find(SmartLink.Instance.Name);
+                        if (smartLinkEntity == null)
+                        {
+                            return;
+                        }
+                        info = new SmartLinkInfoEntity { SLId = smartLinkEntity.Id };
                     }
 
-                    var info = _slRepository.GetSmartLinkInfo(smartLinkEntity.Name) ?? new SmartLinkInfoEntity { SLId = smartLinkEntity.Id };
                     info.SLFirmwareVersion = SLFirmwareVersion;
                     info.SLLastUpdate = SLLastUpdate;
                     info.SLSerialNumber = SLSerialNumber;
