@@ -70,6 +70,13 @@ namespace DTCOTimer.Tests
                 // closes it by force and asks for a token again.
                 app.Tap("button: Submit");
                 app.WaitFor("== DTCO TIMER ==");
+
+                // Once more with the PIN typed with a space: the new token is asked with its digits.
+                app.Tap("image: slConnectedState.png");
+                app.Run("answer OK");
+                app.Run($"pick {app.Number("list")} 1");
+                app.Run($"type {app.Number("entry")} 654 321");
+                app.WaitFor("== DTCO TIMER ==");
             }
         }
 

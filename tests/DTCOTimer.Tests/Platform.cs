@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using DTCOTimer.Core.Interfaces;
+using DTCOTimer.Droid.Core.BluetoothLib;
+using DTCOTimer.Droid.Core.DTCOSmartLinkLib;
 using DTCOTimer.Droid.Core.Utils;
 using Xamarin.Forms;
 using Xunit;
@@ -9,8 +11,8 @@ namespace DTCOTimer.Tests
 {
     /// <summary>
     /// Starts the Android stand-in's Forms platform in this process once, with the app's logger,
-    /// for tests that call the shared code directly. They share one collection, so they never run
-    /// side by side.
+    /// Bluetooth service and workers, for tests that call the shared code directly. They share one
+    /// collection, so they never run side by side.
     /// </summary>
     [CollectionDefinition(Name)]
     public class Platform
@@ -30,6 +32,9 @@ namespace DTCOTimer.Tests
                 Environment.SetEnvironmentVariable("ANDROID_LOG", Path.Combine(Path.GetTempPath(), $"dtcotimer-tests-{Environment.ProcessId}.log"));
                 Forms.Init(Android.App.Application.Context, null);
                 DependencyService.Register<ILogger, LoggerDroid>();
+                DependencyService.Register<IBluetoothService, BluetoothServiceDroid>();
+                DependencyService.Register<ICmdQueueThread, CmdQueueThreadDroid>();
+                DependencyService.Register<IWatchDogThread, WatchDogThreadDroid>();
             }
         }
 

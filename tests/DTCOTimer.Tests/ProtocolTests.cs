@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using DTCOTimer.Core.DTCOSmartlinkLib;
 using DTCOTimer.Core.DTCOSmartlinkLib.Commands;
 using DTCOTimer.Core.DTCOSmartlinkLib.DataTypes;
 using DTCOTimer.Core.DTCOSmartlinkLib.Enums;
+using DTCOTimer.Core.Enums;
+using DTCOTimer.Core.Services;
 using DTCOTimer.Core.Utils;
 using Xunit;
 
@@ -11,7 +14,7 @@ namespace DTCOTimer.Tests
 {
     /// <summary>
     /// The SmartLink frames and how a reply is sorted and handled, through the app's own command
-    /// classes as SmartLink builds them.
+    /// classes as SmartLink builds them, and the queue loop that sends them.
     /// </summary>
     [Collection(Platform.Name)]
     public class ProtocolTests
@@ -111,6 +114,47 @@ namespace DTCOTimer.Tests
             Assert.Equal(SLErrorCodeEnum.INVALID_PIN, Assert.Single(state.Connecting).SmartLinkErrorCode);
         }
 
+        [Fact]
+        public void QuickStopsAndRunsLeaveOneQueueLoop()
+        {
+            var queue = SmartLinkCmdQueue.Instance;
+            var thread = new QueueThread();
+            Assert.False(BluetoothService.Instance.IsConnected);
+            thread.Run();
+            for (int i = 0; i < 5; i++)
+            {
+                Thread.Sleep(50);
+                thread.Stop();
+                thread.Run();
+            }
+            for (int i = 0; i < 40; i++)
+            {
+                queue.Push(SmartLink.Instance.GetCommand(SLCmdRDBIDictionaryEnum.TachoCardSlot1));
+            }
+
+            // One loop takes a command at most every 200 ms; the loops of the earlier Runs ended.
+            Thread.Sleep(1500);
+            thread.Stop();
+            Assert.InRange(40 - queue.Count, 1, 9);
+            queue.Clear();
+        }
+
+        [Fact]
+        public void AReadLeftWaitingWhenTheLinkDropsCanBeAskedAgain()
+        {
+            var queue = SmartLinkCmdQueue.Instance;
+            var callback = new OperationCallback();
+            queue.Clear();
+            SmartLink.Instance.ReadDriverCard(callback);
+            SmartLink.Instance.OnSmartLinkDisconnected(new SLOperationResult().SetError(BluetoothErrorEnum.BLUETOOTH_NOT_CONNECTED));
+            queue.Clear();
+
+            SmartLink.Instance.ReadDriverCard(callback);
+            var card = queue.Pull();
+            card.OnSmartLinkOperationResult(Reply(card, SLInterfaceEnum.KLINE, 0x62, 0xF9, 0x30, 0x01));
+            Assert.Same(card, Assert.Single(callback.Results).SmartLinkCommand);
+        }
+
         private class QueueThread : CmdQueueThreadBase
         {
             public void Deliver(SLCmdBase cmd, SLOperationResult result)
@@ -129,6 +173,13 @@ namespace DTCOTimer.Tests
             public void OnSmartLinkConnecting(SLOperationResult operationResult) => Connecting.Add(operationResult);
 
             public void OnSmartLinkDisconnected(SLOperationResult operationResult) { }
+        }
+
+        private class OperationCallback : ISLOperationCallback
+        {
+            public List<SLOperationResult> Results { get; } = new List<SLOperationResult>();
+
+            public void OnSmartLinkOperationResult(SLOperationResult operationResult) => Results.Add(operationResult);
         }
     }
 }

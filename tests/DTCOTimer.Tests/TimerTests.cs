@@ -1,3 +1,4 @@
+using DTCOTimer.Core;
 using DTCOTimer.Core.Enums;
 using DTCOTimer.Core.Services;
 using DTCOTimer.Core.Utils;
@@ -101,6 +102,10 @@ namespace DTCOTimer.Tests
             Check(78, OMRTimerStateEnum.PrepareToStop, 10, 61, Variables.CircleColorYellow, "Please prepare to stop.");
             Check(88, OMRTimerStateEnum.StopAfter, 32, 32, Variables.CircleColorRed, "You have 32 seconds left.");
             Check(119, OMRTimerStateEnum.StopAfter, 1, 32, Variables.CircleColorRed, "You have 1 seconds left.");
+
+            var initial = new OMRState();
+            Assert.Equal(resources[Variables.CircleColorRed], initial.CircleColor);
+            Assert.Equal(resources[Variables.CircleInsideColorRed], initial.InsideColor);
         }
     }
 }

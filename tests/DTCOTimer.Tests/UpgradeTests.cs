@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using DTCOTimer.Core.DTCOSmartlinkLib;
 using DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade;
+using DTCOTimer.Core.DTCOSmartlinkLib.Enums;
 using Xunit;
 
 namespace DTCOTimer.Tests
@@ -128,6 +129,22 @@ namespace DTCOTimer.Tests
             var startUpdate = queue.Pull().GetData();
             // Upgrade interface, id 0, then the 3 blocks of 256 bytes the 624-byte image makes.
             Assert.Equal(new byte[] { 3, 0x00, 0x00, 0x03 }, new[] { startUpdate[1], startUpdate[5], startUpdate[6], startUpdate[7] });
+        }
+
+        [Fact]
+        public void AFailedStepResetsTheAdapterButAFailedResetIsNotRepeated()
+        {
+            Platform.Init();
+            var queue = SmartLinkCmdQueue.Instance;
+            var process = new SLUpgradeProcess();
+            queue.Clear();
+
+            var transfer = SmartLink.Instance.GetCommand(SLUpgradeEnum.TransferBlocks.ToString());
+            process.OnSmartLinkOperationResult(new SLOperationResult().SetSmartLinkCommand(transfer).SetError(SLErrorCodeEnum.INVALID_TOKEN_ID));
+            var reset = Assert.IsType<SLCmdResetSmartLink>(queue.Pull());
+
+            process.OnSmartLinkOperationResult(new SLOperationResult().SetSmartLinkCommand(reset).SetError(SLErrorCodeEnum.INVALID_TOKEN_ID));
+            Assert.Equal(0, queue.Count);
         }
     }
 }

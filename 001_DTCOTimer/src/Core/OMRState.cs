@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using DTCOTimer.Core.Enums;
 using DTCOTimer.Core.Extensions;
+using DTCOTimer.Core.Utils;
 
 namespace DTCOTimer.Core
 {
@@ -24,8 +25,8 @@ namespace DTCOTimer.Core
             State = OMRTimerStateEnum.StopBefore;
             StatusMessage = State.GetLocalized();
             TotalSeconds = Seconds = 0;
-            CircleColor = Color.FromHex("CircleColorRed");
-            InsideColor = Color.FromHex("CircleInsideColorRed");
+            CircleColor = (Color)Application.Current.Resources[Variables.CircleColorRed];
+            InsideColor = (Color)Application.Current.Resources[Variables.CircleInsideColorRed];
         }
 
         public OMRState(OMRTimerStateEnum state, string msg, int seconds, Color circleColor, Color insideColor)
@@ -41,7 +42,8 @@ namespace DTCOTimer.Core
         private float GetPercents()
         {
             // Fraction left, from 0 to 1: 30 of 120 seconds gives 0.25. With TotalSeconds 0, as
-            // after the default constructor, the result is NaN.
+            // after the default constructor, nothing is left.
+            if (TotalSeconds == 0) { return 0f; }
             return (float)Seconds / (float)TotalSeconds;
         }
     }

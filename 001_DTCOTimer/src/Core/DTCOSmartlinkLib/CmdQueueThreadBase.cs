@@ -38,8 +38,10 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
 
             Logger.Instance.Info("Start QUEUE THREAD");
             // Not awaited, so Run returns at once. _isRunning is set only after the task has been
-            // started.
-            Task.Run(Execute);
+            // started. The loop gets the token of this Run, so a Stop followed soon by a new Run
+            // still ends it and leaves the new loop alone.
+            var cancellationToken = _cancellationToken;
+            Task.Run(() => Execute(cancellationToken));
 
             _isRunning = true;
         }
@@ -56,7 +58,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             _isRunning = false;
         }
 
-        public async Task Execute()
+        public async Task Execute(CancellationToken cancellationToken)
         {
             try
             {
@@ -64,9 +66,10 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
                 {
                     // Cancellation is checked once per pass, so Stop takes effect after at most
                     // one send and one 200 ms wait.
-                    if (_cancellationToken.IsCancellationRequested)
+                    if (cancellationToken.IsCancellationRequested)
                     {
-                        _isRunning = false;
+                        // A loop left from before a new Run does not clear the new loop's flag.
+                        if (cancellationToken == _cancellationToken) { _isRunning = false; }
                         break;
                     }
 

@@ -115,8 +115,12 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
                     if (!Equals(cmd.OperationCallback))
                     {
                         // Dictionary.Add throws if a read with the same name is still waiting, so
-                        // only one of each read can be pending.
-                        _operationCallbackColl.Add(cmd.Name, cmd.OperationCallback);
+                        // only one of each read can be pending. Results arrive on the queue
+                        // thread, so the callbacks are locked.
+                        lock (_operationCallbackColl)
+                        {
+                            _operationCallbackColl.Add(cmd.Name, cmd.OperationCallback);
+                        }
 
                         // clear callback for command
                         // and set CARD OperationCallback
@@ -367,6 +371,12 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             WatchDogThread.Instance.Stop();
             CmdQueueThread.Instance.Stop();
 
+            // Reads still waiting will get no result now, so their callbacks are dropped too.
+            lock (_operationCallbackColl)
+            {
+                _operationCallbackColl.Clear();
+            }
+
             IsCardInserted = false;
             ConnectionState = SLConnectionStateEnum.Disconnected;
             DriverName = new DataTypeDriverName();
@@ -415,17 +425,22 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
 
         private void OperationCallback(SLOperationResult operationResult)
         {
-            // Results for commands with no saved callback are ignored here.
-            if (_operationCallbackColl.ContainsKey(operationResult.SmartLinkCommand.Name))
+            // Results for commands with no saved callback are ignored here. The callback is
+            // taken under the lock and called outside it.
+            ISLOperationCallback operationCallback = null;
+            lock (_operationCallbackColl)
             {
-                var operationCallback = _operationCallbackColl[operationResult.SmartLinkCommand.Name];
-                // The entry is removed before the call, so the next read of the same name can
-                // register again.
-                _operationCallbackColl.Remove(operationResult.SmartLinkCommand.Name);
-
-                if (operationCallback == null) { return; }
-                operationCallback.OnSmartLinkOperationResult(operationResult);
+                if (_operationCallbackColl.ContainsKey(operationResult.SmartLinkCommand.Name))
+                {
+                    operationCallback = _operationCallbackColl[operationResult.SmartLinkCommand.Name];
+                    // The entry is removed before the call, so the next read of the same name can
+                    // register again.
+                    _operationCallbackColl.Remove(operationResult.SmartLinkCommand.Name);
+                }
             }
+
+            if (operationCallback == null) { return; }
+            operationCallback.OnSmartLinkOperationResult(operationResult);
         }
 
         #endregion

@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace DTCOTimer.Core.Interfaces
@@ -10,6 +11,6 @@ namespace DTCOTimer.Core.Interfaces
     {
         void Run();
         void Stop();
-        Task Execute();
+        Task Execute(CancellationToken cancellationToken);
     }
 }

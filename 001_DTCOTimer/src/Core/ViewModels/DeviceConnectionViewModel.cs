@@ -227,7 +227,7 @@ namespace DTCOTimer.Core.ViewModels
             {
                 SmartLink.Instance.ForceCloseSession();
                 var cmd = SmartLink.Instance.GetCommand(SLSessionHandlingEnum.GetToken,
-                                                        Helpers.StringToByteArray(Pin));
+                                                        Helpers.StringToByteArray(Helpers.KeepDigits(Pin)));
                 SmartLink.Instance.Execute(cmd);
             }
             catch (Exception ex)

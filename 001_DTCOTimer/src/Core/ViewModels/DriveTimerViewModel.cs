@@ -58,13 +58,13 @@ namespace DTCOTimer.Core.ViewModels
 
         public Color CircleColor
         {
-            get { return Get(() => Color.FromHex("CircleColorRed")); }
+            get { return Get(() => (Color)Application.Current.Resources[Variables.CircleColorRed]); }
             set { Set(value); }
         }
 
         public Color InsideCircleColor
         {
-            get { return Get(() => Color.FromHex("CircleInsideColorRed")); }
+            get { return Get(() => (Color)Application.Current.Resources[Variables.CircleInsideColorRed]); }
             set { Set(value); }
         }
 
@@ -205,6 +205,7 @@ namespace DTCOTimer.Core.ViewModels
             catch(Exception ex)
             {
                 Logger.Instance.Error(string.Format("Error occured. Description: {0}", ex));
+                HideLoading();
             }
         }
 

@@ -53,15 +53,15 @@ namespace DTCOTimer.Core.ViewModels
 		#region CONSTRUCTOR ================================
 		public FirmwareUpgradeViewModel()
         {
-	        // When the firmware version is already cached on the shared device instance, only the
-	        // version is copied and the serial number stays empty, so the upgrade command returns
-	        // early until it is set.
+	        // When the firmware version is already cached on the shared device instance, it is
+	        // shown at once; the device is still asked, for the serial number as well.
 	        if (string.IsNullOrEmpty(SmartLink.Instance.FirmwareVersion))
 	        {
 		        ReadSLInfo();
 		        return;
 	        }
 	        FirmwareVersion = SmartLink.Instance.FirmwareVersion;
+	        ReadSLInfo();
         }
 		#endregion
 
@@ -89,6 +89,7 @@ namespace DTCOTimer.Core.ViewModels
 			catch (Exception e)
 			{
 				Logger.Instance.Error($"Error occured. Description: {e}");
+				HideLoading();
 			}
 		}
 

@@ -72,11 +72,18 @@ namespace DTCOTimer.Core.ViewModels
                 var changed = ChangeLanguage(language.Code);
                 if (changed)
                 {
-					var appConfig = appConfigRepository.Get();
-					// Stored in lower case; the constructor compares two-letter language names
-					// case-insensitively, so this case does not affect the match.
-					appConfig.Language = language.Code.ToLower();
-					appConfigRepository.Save(appConfig);
+					try
+					{
+						var appConfig = appConfigRepository.Get();
+						// Stored in lower case; the constructor compares two-letter language names
+						// case-insensitively, so this case does not affect the match.
+						appConfig.Language = language.Code.ToLower();
+						appConfigRepository.Save(appConfig);
+					}
+					catch (Exception e)
+					{
+						Logger.Instance.Error($"Unable to reach the database. Error: {e}");
+					}
 
                     // Culture and main page change on the UI thread; the page depends on whether
                     // the device is currently connected.
@@ -128,7 +135,7 @@ namespace DTCOTimer.Core.ViewModels
 	    {
 		    if (disposing)
 		    {
-			    appConfigRepository.Dispose();
+			    appConfigRepository?.Dispose();
 		    }
 		    base.Dispose(disposing);
 	    }

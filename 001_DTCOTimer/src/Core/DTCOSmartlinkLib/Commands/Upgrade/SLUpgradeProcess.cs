@@ -62,6 +62,8 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
                     .Error(string.Format("Error occured. Description: {0}", ex));
 
                 this.IsInProcess = false;
+
+                throw new Exception("", ex);
             }
 
         }
@@ -89,6 +91,8 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
                   .Logger
                   .Instance
                   .Error(string.Format("Error occured. Description: {0}", ex));
+
+                this.IsInProcess = false;
             }
             
         }
@@ -150,7 +154,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
         {
             try
             {
-                HttpClient client = new HttpClient
+                using HttpClient client = new HttpClient
                 {
                     BaseAddress = new Uri(link)
                 };
@@ -201,11 +205,19 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
 
                     TransferBlocks();
                 }
+                else if(operationResult.SmartLinkCommand is SLCmdResetSmartLink)
+                {
+                    this.IsInProcess = false;
+                }
             }
             else
             {
                 this.IsInProcess = false;
-                ResetSmartLink();
+                // A failed reset is not answered with another reset.
+                if(!(operationResult.SmartLinkCommand is SLCmdResetSmartLink))
+                {
+                    ResetSmartLink();
+                }
             }
         }
 
