@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Bluetooth;
+using Android.Content;
 using DTCOTimer.Core.DTCOSmartlinkLib;
 using DTCOTimer.Core.DTCOSmartlinkLib.Commands;
 using DTCOTimer.Core.DTCOSmartlinkLib.DataTypes;
@@ -8,13 +12,14 @@ using DTCOTimer.Core.DTCOSmartlinkLib.Enums;
 using DTCOTimer.Core.Enums;
 using DTCOTimer.Core.Services;
 using DTCOTimer.Core.Utils;
+using DTCOTimer.Droid.Core.BluetoothLib;
 using Xunit;
 
 namespace DTCOTimer.Tests
 {
     /// <summary>
     /// The SmartLink frames and how a reply is sorted and handled, through the app's own command
-    /// classes as SmartLink builds them, and the queue loop that sends them.
+    /// classes as SmartLink builds them, and the queue loop and Bluetooth link that carry them.
     /// </summary>
     [Collection(Platform.Name)]
     public class ProtocolTests
@@ -155,6 +160,32 @@ namespace DTCOTimer.Tests
             Assert.Same(card, Assert.Single(callback.Results).SmartLinkCommand);
         }
 
+        [Fact]
+        public async Task TheLinkCarriesEveryExchangeAndOnlyItsOwnDisconnectEndsIt()
+        {
+            var devices = BluetoothAdapter.DefaultAdapter.PairedDevices;
+            var service = new BluetoothServiceDroid();
+            var state = new StateCallback();
+            var results = new OperationCallback();
+            service.SetBluetoothDevice(new BluetoothDeviceDroid(devices.Single(d => d.Name == "SmartLink 1001")));
+            await service.ConnectToSmartLink(state);
+
+            await service.Process(SmartLink.Instance.GetCommand(SLSessionHandlingEnum.GetToken, Helpers.StringToByteArray("123456")), results);
+            await service.Process(SmartLink.Instance.GetCommand(SLSessionHandlingEnum.GetToken, Helpers.StringToByteArray("123456")), results);
+            Assert.True(results.Results[0].IsOk);
+            Assert.Equal(SLErrorCodeEnum.OTHER_SESSION_ACTIVE, results.Results[1].SmartLinkErrorCode);
+
+            var other = devices.Single(d => d.Name == "SmartLink 2002");
+            service.OnReceive(Application.Context, new Intent(BluetoothDevice.ActionAclDisconnected).PutExtra(BluetoothDevice.ExtraDevice, other));
+            Assert.True(service.IsConnected);
+            Assert.Empty(state.Disconnected);
+
+            var own = devices.Single(d => d.Name == "SmartLink 1001");
+            service.OnReceive(Application.Context, new Intent(BluetoothDevice.ActionAclDisconnected).PutExtra(BluetoothDevice.ExtraDevice, own));
+            Assert.False(service.IsConnected);
+            Assert.Single(state.Disconnected);
+        }
+
         private class QueueThread : CmdQueueThreadBase
         {
             public void Deliver(SLCmdBase cmd, SLOperationResult result)
@@ -172,7 +203,9 @@ namespace DTCOTimer.Tests
 
             public void OnSmartLinkConnecting(SLOperationResult operationResult) => Connecting.Add(operationResult);
 
-            public void OnSmartLinkDisconnected(SLOperationResult operationResult) { }
+            public List<SLOperationResult> Disconnected { get; } = new List<SLOperationResult>();
+
+            public void OnSmartLinkDisconnected(SLOperationResult operationResult) => Disconnected.Add(operationResult);
         }
 
         private class OperationCallback : ISLOperationCallback

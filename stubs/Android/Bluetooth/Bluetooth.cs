@@ -1,7 +1,8 @@
 // Stand-in for android.bluetooth: the adapter, paired devices and RFCOMM sockets. The paired
 // devices are the SmartLink stand-ins of the device file ($SMARTLINK_DEVICES, else devices.json
 // beside the program); a socket hands each whole request frame to its device and makes the reply
-// readable. Switching a device or the adapter off drops its links and broadcasts ACL_DISCONNECTED.
+// readable. Switching a device or the adapter off drops its links and broadcasts ACL_DISCONNECTED
+// with the device.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,6 +68,7 @@ namespace Android.Bluetooth
     {
         public const string ActionAclConnected = "android.bluetooth.device.action.ACL_CONNECTED";
         public const string ActionAclDisconnected = "android.bluetooth.device.action.ACL_DISCONNECTED";
+        public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
 
         /// <summary>The Serial Port Profile, the service a SmartLink offers.</summary>
         private static readonly UUID Spp = UUID.FromString("00001101-0000-1000-8000-00805f9b34fb");
@@ -115,7 +117,7 @@ namespace Android.Bluetooth
             dropped.ForEach(s => s.Close());
             if (dropped.Count > 0)
             {
-                Application.Context.SendBroadcast(new Intent(ActionAclDisconnected));
+                Application.Context.SendBroadcast(new Intent(ActionAclDisconnected).PutExtra(ExtraDevice, this));
             }
         }
 
@@ -162,7 +164,7 @@ namespace Android.Bluetooth
             }
         }
 
-        /// <summary>A new wrapper on each access; disposing it leaves the socket open.</summary>
+        /// <summary>A new wrapper on each access; as on Android, closing it closes the socket.</summary>
         public Stream InputStream => new SocketStream(this, true);
 
         public Stream OutputStream => new SocketStream(this, false);
@@ -283,6 +285,12 @@ namespace Android.Bluetooth
 
             public override void Flush()
             {
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                _socket.Close();
+                base.Dispose(disposing);
             }
 
             public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();

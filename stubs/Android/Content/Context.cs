@@ -81,6 +81,16 @@ namespace Android.Content
             Flags |= flags;
             return this;
         }
+
+        private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
+
+        public Intent PutExtra(string name, object value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public object GetParcelableExtra(string name) => _extras.TryGetValue(name, out var value) ? value : null;
     }
 
     public class IntentFilter

@@ -26,6 +26,10 @@ namespace Android.Media
             Log.Info("MediaPlayer", "MediaPlayer: play " + _name);
         }
 
+        public void Release()
+        {
+        }
+
         private static string ResourceName(int resid)
         {
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())

@@ -46,16 +46,6 @@ namespace Android.Views
             MinimumHeight = minHeight;
         }
 
-        public float GetX()
-        {
-            return 0;
-        }
-
-        public float GetY()
-        {
-            return 0;
-        }
-
         public void Invalidate()
         {
             if (_invalidated)

@@ -254,7 +254,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
         /// </summary>
         private List<BluetoothDevice> GetPairedSmartLinks()
         {
-            return _btAdapter.BondedDevices.Where(x => x.Name.ToLower().Contains("smartlink")).ToList();
+            return _btAdapter.BondedDevices.Where(x => x.Name != null && x.Name.ToLower().Contains("smartlink")).ToList();
         }
 
         private void IntentEnableBluetooth()
@@ -282,10 +282,14 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
                     {
                         break;
                     }
-                // Only an ACL disconnect acts; the socket is dropped and the state callback hears
-                // BLUETOOTH_NOT_CONNECTED.
+                // Only an ACL disconnect of the chosen adapter acts; the socket is dropped and the
+                // state callback hears BLUETOOTH_NOT_CONNECTED.
                 case BluetoothDevice.ActionAclDisconnected:
                     {
+                        var device = intent.GetParcelableExtra(BluetoothDevice.ExtraDevice) as BluetoothDevice;
+                        if (device?.Address != _theDevice?.Address)
+                            break;
+
                         if (_btSocket != null)
                         {
                             if (_btSocket.IsConnected)
@@ -310,10 +314,10 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
         {
             try
             {
-                using (Stream outputStream = _btSocket.OutputStream)
-                {
-                    await outputStream.WriteAsync(buffer, 0, buffer.Length);
-                }
+                // The stream is the socket's own and is not closed here: closing it would close
+                // the socket.
+                Stream outputStream = _btSocket.OutputStream;
+                await outputStream.WriteAsync(buffer, 0, buffer.Length);
             }
             catch (Exception ex)
             {
@@ -338,40 +342,44 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
 
             try
             {
-                using (Stream inputStream = _btSocket.InputStream)
+                // The stream is the socket's own and is not closed here, so later replies can be
+                // read.
+                Stream inputStream = _btSocket.InputStream;
+                while (true)
                 {
-                    while (true)
-                    {
-                        //Wait for receiving the data. Steams.CanRead should be set only after activated. 
-                        if (inputStream.CanRead == false || !inputStream.IsDataAvailable())
-                            continue;
+                    //Wait for receiving the data. Steams.CanRead should be set only after activated. 
+                    if (inputStream.CanRead == false || !inputStream.IsDataAvailable())
+                        continue;
 
-                        responseLength = await inputStream.ReadAsync(currBuffer, downloadedLength, currBuffer.Length - downloadedLength);
-                        downloadedLength += responseLength;
+                    responseLength = await inputStream.ReadAsync(currBuffer, downloadedLength, currBuffer.Length - downloadedLength);
+                    // Nothing read means the stream has ended or the buffer is full: no whole
+                    // reply can come.
+                    if (responseLength <= 0)
+                        throw new Java.IO.IOException("No whole reply received");
+                    downloadedLength += responseLength;
 
-                        // The length sits in bytes 3 and 4, so at least 5 bytes are needed before
-                        // it can be read.
-                        if (downloadedLength < 5)
-                            continue;
+                    // The length sits in bytes 3 and 4, so at least 5 bytes are needed before
+                    // it can be read.
+                    if (downloadedLength < 5)
+                        continue;
 
-                        // The two length bytes are added together, not joined into a 16-bit value.
-                        // For bytes 3 = 2 and 4 = 10, length is 12, so 18 bytes in total end the
-                        // read.
-                        responseExpectedLength = currBuffer[3] + currBuffer[4];
-                        if (downloadedLength >= responseExpectedLength + 6)
-                            break;
-                    }
+                    // The two length bytes are added together, not joined into a 16-bit value.
+                    // For bytes 3 = 2 and 4 = 10, length is 12, so 18 bytes in total end the
+                    // read.
+                    responseExpectedLength = currBuffer[3] + currBuffer[4];
+                    if (downloadedLength >= responseExpectedLength + 6)
+                        break;
+                }
 
-                    // Copies out only the bytes received, which may run past the stated length if
-                    // more has already arrived.
-                    _buffer = new byte[downloadedLength];
-                    Array.Copy(currBuffer, _buffer, downloadedLength);
+                // Copies out only the bytes received, which may run past the stated length if
+                // more has already arrived.
+                _buffer = new byte[downloadedLength];
+                Array.Copy(currBuffer, _buffer, downloadedLength);
 
-                    SmartLinkMessage msg = new SmartLinkMessage(_buffer);
+                SmartLinkMessage msg = new SmartLinkMessage(_buffer);
 
-                    var result = new SLOperationResult().SetSmartLinkCommand(_cmd).Factory(msg);
-                    return result;
-                }   
+                var result = new SLOperationResult().SetSmartLinkCommand(_cmd).Factory(msg);
+                return result;
             }
             catch (Exception ex)
             {

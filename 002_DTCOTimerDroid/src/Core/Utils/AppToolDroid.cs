@@ -130,14 +130,17 @@ namespace DTCOTimer.Droid.Core.Utils
 
         public void PlayBackgroundMusic(string filename)
         {
-            // The filename argument is not used; the bundled resource is always played.
+            // The filename argument is not used; the bundled resource is always played. An
+            // earlier player is stopped and released first.
+            _mediaPlayer?.Release();
             _mediaPlayer = MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.diag_music);
             _mediaPlayer.Start();
         }
 
         public void PlaySound(string filename)
         {
-            // Replacing _mediaPlayer leaves any earlier player to keep playing until it ends.
+            // An earlier player is released before _mediaPlayer is replaced.
+            _mediaPlayer?.Release();
             _mediaPlayer = MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.sound_11025_01);
             _mediaPlayer.Start();
         }

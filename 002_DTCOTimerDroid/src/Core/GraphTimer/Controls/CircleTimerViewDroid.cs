@@ -78,10 +78,10 @@ namespace DTCOTimer.Droid.Core.GraphTimer.Controls
 
         public override void Draw(Canvas canvas)
         {
-            // Width and height halves give the centre; GetX and GetY add the view's offset within
-            // its parent.
-            float x = GetX() + (this.Width / 2);
-            float y = GetY() + (this.Height / 2);
+            // Width and height halves give the centre; the canvas is already in the view's own
+            // coordinates, so the view's offset within its parent is not added.
+            float x = this.Width / 2;
+            float y = this.Height / 2;
 
 
             DrawGraph(canvas, x, y);
