@@ -167,7 +167,8 @@ namespace DTCOTimer.Tests
             var service = new BluetoothServiceDroid();
             var state = new StateCallback();
             var results = new OperationCallback();
-            service.SetBluetoothDevice(new BluetoothDeviceDroid(devices.Single(d => d.Name == "SmartLink 1001")));
+            var own = devices.Single(d => d.Name == "SmartLink 1001");
+            service.SetBluetoothDevice(new BluetoothDeviceDroid(own));
             await service.ConnectToSmartLink(state);
 
             await service.Process(SmartLink.Instance.GetCommand(SLSessionHandlingEnum.GetToken, Helpers.StringToByteArray("123456")), results);
@@ -180,7 +181,6 @@ namespace DTCOTimer.Tests
             Assert.True(service.IsConnected);
             Assert.Empty(state.Disconnected);
 
-            var own = devices.Single(d => d.Name == "SmartLink 1001");
             service.OnReceive(Application.Context, new Intent(BluetoothDevice.ActionAclDisconnected).PutExtra(BluetoothDevice.ExtraDevice, own));
             Assert.False(service.IsConnected);
             Assert.Single(state.Disconnected);
