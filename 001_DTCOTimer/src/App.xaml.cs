@@ -141,8 +141,8 @@ namespace DTCOTimer
                 if (string.IsNullOrEmpty(config.Language))
                 {
                     culture = AppTool.Instance.GetCurrentCultureInfo();
-                    // Stored as the lower-case two-letter code, for example "de", which later
-                    // builds the culture at line 145.
+                    // Stored as the lower-case two-letter code, for example "de", from which the
+                    // next start builds the culture.
                     config.Language = culture.TwoLetterISOLanguageName.ToLower();
                     repository.Save(config);
                 }

@@ -44,7 +44,7 @@ namespace DTCOTimer.Core
             // Fraction left, from 0 to 1: 30 of 120 seconds gives 0.25. With TotalSeconds 0, as
             // after the default constructor, nothing is left.
             if (TotalSeconds == 0) { return 0f; }
-            return (float)Seconds / (float)TotalSeconds;
+            return (float)Seconds / TotalSeconds;
         }
     }
 }

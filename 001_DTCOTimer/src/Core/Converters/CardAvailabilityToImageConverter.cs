@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 
+using DTCOTimer.Core.Utils;
+
 using Xamarin.Forms;
 
 namespace DTCOTimer.Core.Converters
@@ -11,10 +13,10 @@ namespace DTCOTimer.Core.Converters
         {
             if(value is bool boolValue)
             {
-                return (boolValue ? "CardON.png" : "CardOFF.png");
+                return boolValue ? Variables.ICON_CARD_ON : Variables.ICON_CARD_OFF;
             }
 
-            return "CardOFF.png";
+            return Variables.ICON_CARD_OFF;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -253,11 +253,11 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             return cmd;
         }
 
-        public SLCmdBase GetCommand(SLSessionHandlingEnum sessioHandle, byte[] data = null)
+        public SLCmdBase GetCommand(SLSessionHandlingEnum sessionHandle, byte[] data = null)
         {
-            var cmd = GetCommand(sessioHandle.ToString());
+            var cmd = GetCommand(sessionHandle.ToString());
             cmd.SmartLinkInterface = SLInterfaceEnum.SESSION_HANDLING;
-            cmd.SetData((byte)sessioHandle, data);
+            cmd.SetData((byte)sessionHandle, data);
 
             return cmd;
         }
@@ -309,7 +309,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
                             DriverName = new DataTypeDriverName();
                         }
 
-                        MessagingCenter.Send(operationResult, "SL_DriverCardInserted", IsCardInserted);
+                        MessagingCenter.Send(operationResult, Variables.SL_CARD_INSERTED, IsCardInserted);
                     } 
                     else 
                     {
@@ -317,7 +317,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
                         if (cmdDriver1Workingstate != null) 
                         {
                             DriverActivity = cmdDriver1Workingstate.Result.DriverActivity;
-                            MessagingCenter.Send(operationResult, "SL_DriverWorkingState", DriverActivity);
+                            MessagingCenter.Send(operationResult, Variables.SL_DRIVER_ACTIVITY, DriverActivity);
                         } 
                         else 
                         {
@@ -325,7 +325,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
                             if (cmdDriver1Name != null) 
                             {
                                 DriverName = cmdDriver1Name.Result;
-                                MessagingCenter.Send(operationResult, "SL_DriverName", DriverName);
+                                MessagingCenter.Send(operationResult, Variables.SL_DRIVER_NAME, DriverName);
                             }
                         }
                     }
@@ -348,7 +348,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
                 if (cmdGetToken != null)
                 {
                     // Save current SL session_token
-                    AppSession.Set("sl_session_token", cmdGetToken.Result);
+                    AppSession.Set(Variables.SESSION_TOKEN, cmdGetToken.Result);
                 }
 
                 ConnectionState = SLConnectionStateEnum.Connected;
@@ -361,7 +361,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
                 ConnectionState = SLConnectionStateEnum.Disconnected;
             }
 
-            MessagingCenter.Send(operationResult, "SL_SmartLinkConnectionState", ConnectionState);
+            MessagingCenter.Send(operationResult, Variables.SL_CONNECTION_STATE, ConnectionState);
         }
 
         public void OnSmartLinkDisconnected(SLOperationResult operationResult)
@@ -381,12 +381,12 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
             ConnectionState = SLConnectionStateEnum.Disconnected;
             DriverName = new DataTypeDriverName();
             DriverActivity = SLDriverActivityEnum.Unknown;
-            MessagingCenter.Send(operationResult, "SL_SmartLinkConnectionState", ConnectionState);
+            MessagingCenter.Send(operationResult, Variables.SL_CONNECTION_STATE, ConnectionState);
         }
 
         public void OnSmartLinkSearched(SLOperationResult operationResult, object value = null)
         {
-            MessagingCenter.Send(operationResult, "SL_SmartLinkFound", value);
+            MessagingCenter.Send(operationResult, Variables.SL_SMARTLINK_FOUND, value);
         }
 
         #endregion
@@ -414,7 +414,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib
 
         private byte GetSessionToken()
         {
-            var dataTypeGetToken = AppSession.Get("sl_session_token") as DataTypeGetToken;
+            var dataTypeGetToken = AppSession.Get(Variables.SESSION_TOKEN) as DataTypeGetToken;
             if (dataTypeGetToken != null)
             {
                 return dataTypeGetToken.Token;

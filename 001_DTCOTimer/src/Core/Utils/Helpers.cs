@@ -34,8 +34,7 @@ namespace DTCOTimer.Core.Utils
             {
                 // Stores the character code, not the digit value: '5' becomes 53. The byte cast
                 // keeps only the low 8 bits of codes above 255.
-                int k = Convert.ToInt32(digitsString[index]);
-                bytes[index] = (byte)k;
+                bytes[index] = (byte)digitsString[index];
             }
             return bytes;
         }

@@ -73,7 +73,7 @@ namespace DTCOTimer.Core.ViewModels
 			{
 				var dataTypeFirmwareVersion = new DataTypeFirmwareVersion
 				{
-					DataId = 1
+					DataId = (byte)SLConfigurationEnum.FirmwareVersion
 				};
 				var cmdFirmwareVersion = SmartLink.Instance
 					.GetCommand(SLConfigurationEnum.FirmwareVersion.ToString(), SLInterfaceEnum.CONFIGURATION, dataTypeFirmwareVersion);
@@ -108,7 +108,7 @@ namespace DTCOTimer.Core.ViewModels
 	        try
 	        {
 				_process = new SLUpgradeProcess();
-				var  response = await _process.FirmwareVersionInfo(SerialNumber, FirmwareVersion);
+				var response = await _process.FirmwareVersionInfo(SerialNumber, FirmwareVersion);
 
 				WebFirmwareVersion = response.Key.ToString();
 				// The loading indicator is hidden before the download, so the download and install
@@ -154,8 +154,7 @@ namespace DTCOTimer.Core.ViewModels
 		        var firmwareCommand = operationResult.SmartLinkCommand as SLCmdFirmwareVersion;
 		        if (firmwareCommand != null)
 		        {
-			        var ver = firmwareCommand.Result.VersionInt;
-					FirmwareVersion = ver.ToString();
+			        FirmwareVersion = firmwareCommand.Result.VersionInt.ToString();
 			        return;
 		        }
 

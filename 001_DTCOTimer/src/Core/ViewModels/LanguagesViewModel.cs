@@ -41,10 +41,10 @@ namespace DTCOTimer.Core.ViewModels
             }
             // When the stored language could not be read, ci stays null, nothing matches and no
             // item is selected.
-            var firstOrDefault = LanguagesCollection.FirstOrDefault(x => ci != null && x.Culture.TwoLetterISOLanguageName.ToLower() == ci.TwoLetterISOLanguageName.ToLower());
-            if (firstOrDefault != null)
+            var storedLanguage = LanguagesCollection.FirstOrDefault(x => ci != null && x.Culture.TwoLetterISOLanguageName.ToLower() == ci.TwoLetterISOLanguageName.ToLower());
+            if (storedLanguage != null)
             {
-                ChangeLanguage(firstOrDefault.Code);
+                ChangeLanguage(storedLanguage.Code);
             }
         }
         /// <summary>
@@ -93,11 +93,11 @@ namespace DTCOTimer.Core.ViewModels
 						AppTool.Instance.SetLocale(language.Culture);
 						if (SmartLink.Instance.ConnectionState == DTCOSmartlinkLib.Enums.SLConnectionStateEnum.Connected)
 						{
-							NavigationService.Instance.SetMainPage("DriveTimerPage", null, AppLocalization.DTCOTimer);
+							NavigationService.Instance.SetMainPage(PageNavigation.DriveTimerPage, null, AppLocalization.DTCOTimer);
 						}
 						else
 						{
-							NavigationService.Instance.SetMainPage("DevicesListPage", null, AppLocalization.ConnectToSmartLink);
+							NavigationService.Instance.SetMainPage(PageNavigation.DevicesListPage, null, AppLocalization.ConnectToSmartLink);
 						}
 					});                   
                 }

@@ -378,8 +378,7 @@ namespace DTCOTimer.Droid.Core.BluetoothLib
 
                 SmartLinkMessage msg = new SmartLinkMessage(_buffer);
 
-                var result = new SLOperationResult().SetSmartLinkCommand(_cmd).Factory(msg);
-                return result;
+                return new SLOperationResult().SetSmartLinkCommand(_cmd).Factory(msg);
             }
             catch (Exception ex)
             {

@@ -43,7 +43,7 @@ namespace DTCOTimer.Droid.Core.Utils
         public SQLiteConnection DbConnection()
         {
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            return new SQLiteConnection(Path.Combine(folder, "DTCOTimerDriverHelper_DB.db3"));
+            return new SQLiteConnection(Path.Combine(folder, Variables.DATABASE_FILE_NAME));
         }
 
         public CultureInfo GetCurrentCultureInfo()

@@ -5,6 +5,7 @@ namespace DTCOTimer.Droid.Core.Utils
     using System.Runtime.CompilerServices;
     using System.Threading.Tasks;
     using DTCOTimer.Core.Interfaces;
+    using DTCOTimer.Core.Utils;
 
     /// <summary>
     /// Android logger
@@ -26,11 +27,11 @@ namespace DTCOTimer.Droid.Core.Utils
             // in logcat.
             string logMessage = string.Format(
                "{0} ({1})\n Source file: {2}   Line number: {3}\n Method: {4}\n Message: {5}\n{6}",
-               "[########]", DateTime.Now, filePath, lineNumber, funcName, text, "[######## END ########]");
+               Variables.ERROR_MARKER, DateTime.Now, filePath, lineNumber, funcName, text, Variables.ERROR_MARKER_END);
 
             // All entries use the "DEVELOPMENT" tag, so filtering by that tag shows every message
             // from this logger.
-            Android.Util.Log.Error("DEVELOPMENT", logMessage);
+            Android.Util.Log.Error(Variables.LOGGER_TAG, logMessage);
         }
 
         /// <summary>
@@ -39,7 +40,7 @@ namespace DTCOTimer.Droid.Core.Utils
         /// <param name="text"></param>
         public void Info(string text)
         {
-            Android.Util.Log.Info("DEVELOPMENT", $"[++++++++] {text}");
+            Android.Util.Log.Info(Variables.LOGGER_TAG, $"{Variables.INFO_MARKER} {text}");
         }
 
         /// <summary>

@@ -34,13 +34,13 @@ namespace DTCOTimer.Droid.Core.GraphTimer.Controls
 
             var dispMetWidthPix = this.Resources.DisplayMetrics.WidthPixels;
             var dispMetHeightPix = this.Resources.DisplayMetrics.HeightPixels;
-            var dispMerticMin = Math.Min(dispMetWidthPix, dispMetHeightPix);
+            var dispMetMinPix = Math.Min(dispMetWidthPix, dispMetHeightPix);
 
 
 
             // Diameter is three quarters of the shorter screen side; for a 1080x1920 screen that
             // is 1080/4*3 = 810 px, giving a font of 324 and a line width of 47.
-            _diameter = (dispMerticMin / 4) * 3;           
+            _diameter = (dispMetMinPix / 4) * 3;           
             _fontSize = _diameter / 2.5f;
             _lineWidth = _diameter / 17;
             // The minimum size keeps layouts from shrinking the view below the ring it draws.
@@ -146,9 +146,9 @@ namespace DTCOTimer.Droid.Core.GraphTimer.Controls
 
            // Two-character text is shifted left by half the font size and anything else by a
            // quarter, as a rough centring.
-           var encalpFact = text.Length == 2 ? 2 : 4;
+           var textShiftDivisor = text.Length == 2 ? 2 : 4;
 
-            var textX = x - (_fontSize / encalpFact) - 5;
+            var textX = x - (_fontSize / textShiftDivisor) - 5;
             // Moving down by a third of the font size brings the baseline near the vertical
             // centre.
             var textY = y + (_fontSize / 3);

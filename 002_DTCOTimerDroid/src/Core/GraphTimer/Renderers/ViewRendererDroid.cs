@@ -57,7 +57,7 @@ namespace DTCOTimer.Droid.Core.GraphTimer.Renderers
         {
             // Every property change re-sends all four values, so the native view always matches
             // the element.
-            var view = (ViewTimer)Element;
+            var view = Element;
 
             if (view!=null)
             {

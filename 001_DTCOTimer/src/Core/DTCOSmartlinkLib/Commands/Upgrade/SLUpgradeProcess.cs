@@ -47,7 +47,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
 
             try
             {
-                _startUpdateDataType.DataId = 0;
+                _startUpdateDataType.DataId = (byte)SLUpgradeEnum.StartUpdateMode;
 
                 SLCmdBase command = SmartLink.Instance.GetCommand(SLUpgradeEnum.StartUpdateMode.ToString(), SLInterfaceEnum.UPGRADE, _startUpdateDataType);
                 command.OperationCallback = this;
@@ -76,7 +76,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
             try
             {
 
-                dataType.DataId = 1;
+                dataType.DataId = (byte)SLUpgradeEnum.TransferBlocks;
                 dataType.BlockCounter = Utils.Helpers.HexToByteArray(_chunkIndex.ToString("x4"));
                 dataType.RawData = _chunks[_chunkIndex];
 
@@ -102,7 +102,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
             try
             {
                 DataTypeResetSmartLink dataType = new DataTypeResetSmartLink();
-                dataType.DataId = 2;
+                dataType.DataId = (byte)SLUpgradeEnum.ResetSmartLink;
                 dataType.BlockCounter = new byte[2];
                 dataType.RawData = new byte[1];
 
@@ -131,7 +131,7 @@ namespace DTCOTimer.Core.DTCOSmartlinkLib.Commands.Upgrade
             {
                 IFWRestService client = RestService.For<IFWRestService>(Environment.GetEnvironmentVariable("FW_UPGRADE_HOST") ?? "https://www.firmware-service.example");
 
-                string json = @"{""MAC_Code"":""[serialNumber]"",""Key"":""[firmwareVersion]"",""Flag"":""1""}".Replace("[serialNumber]", serialNumber).Replace("[firmwareVersion]", firmwareVersion);
+                string json = Utils.Variables.FW_REQUEST_VERSION_PARAM.Replace("[serialNumber]", serialNumber).Replace("[firmwareVersion]", firmwareVersion);
 
                 string result = await client.GetFirmwareInfo(json);
 
